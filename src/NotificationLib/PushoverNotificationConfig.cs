@@ -1,0 +1,16 @@
+namespace NotificationLib
+{
+    /// <summary>
+    /// Settings shared by every push notification built with it.
+    /// </summary>
+    public class PushoverNotificationConfig : NotificationConfig
+    {
+        public string ApiKey { get; set; }
+        /// <summary>
+        /// Sent as its numeric value, from -1 to 2.
+        /// </summary>
+        public NotificationPriority Priority { get; set; }
+        public string Device { get; set; }
+        public string Sound { get; set; }
+    }
+}
