@@ -54,22 +54,17 @@ namespace NotificationLib
             try
             {
 
-                // Only user-and-password servers are sent to; any other authentication type
-                // returns false, so the queue keeps retrying it.
                 if (Config.AuthenticationType == EmailNotificationAuthenticationType.UserAndPass)
                 {
                     // The configured port and SSL are applied only on this authenticated path.
                     client.Port = (short)Config.MailServerPort;
                     client.EnableSsl = true;
                     client.Credentials = new NetworkCredential(Config.Username, Config.Password);
-
-                    client.Send(mailMessage);
-
-                    return true;
                 }
 
-                return false;
-                
+                client.Send(mailMessage);
+
+                return true;
             }
             catch (Exception)
             {

@@ -24,18 +24,14 @@ namespace NotificationLib
             Working = false;
         }
 
-        /// <summary>
-        /// Enqueued is stamped after the item is visible to the worker, so a send may already be
-        /// running when it is set.
-        /// </summary>
         public void Add(Notification n)
         {
+            n.Enqueued = DateTime.Now;
+
             lock(Notifications)
             {
                 Notifications.Enqueue(n);
             }
-
-            n.Enqueued = DateTime.Now;
         }
 
         public void Start()

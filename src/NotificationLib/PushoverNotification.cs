@@ -47,12 +47,10 @@ namespace NotificationLib
             {
                 try
                 {
-                    client.UploadValues("https://api.pushover.net/1/messages.json", form);
+                    client.UploadValues(Config.ApiUrl, form);
                 }
                 catch (System.Net.WebException Wex)
                 {
-                    // Only HTTP responses are judged; a failure with no response falls through and
-                    // counts as sent.
                     var resp = Wex.Response as System.Net.HttpWebResponse;
                     if (resp != null)
                     {
@@ -64,11 +62,11 @@ namespace NotificationLib
                         // should not attempt to retry the request
                         if (status == 200 || (status >= 400 && status < 500))
                             return true;
-
-                        // Other statuses, such as 5xx, return false so the queue retries.
-                        return false;
                     }
 
+                    // Other statuses, such as 5xx, and failures with no response return false so the
+                    // queue retries.
+                    return false;
                 }
             }
 

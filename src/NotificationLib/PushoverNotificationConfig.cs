@@ -5,6 +5,7 @@ namespace NotificationLib
     /// </summary>
     public class PushoverNotificationConfig : NotificationConfig
     {
+        public string ApiUrl { get; set; } = "https://api.pushover.net/1/messages.json";
         public string ApiKey { get; set; }
         /// <summary>
         /// Sent as its numeric value, from -1 to 2.
