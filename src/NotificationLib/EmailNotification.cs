@@ -74,9 +74,11 @@ namespace NotificationLib
             }
             finally
             {
-                // The client is disposed on every path, including early returns.
+                // The client and message are disposed on every path, including early returns.
                 if (client != null)
                     client.Dispose();
+
+                mailMessage.Dispose();
             }
         }
 

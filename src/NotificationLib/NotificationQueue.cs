@@ -72,7 +72,17 @@ namespace NotificationLib
 
         private void SendNotification(Notification n)
         {
-            Boolean success = n.Send();
+            Boolean success;
+
+            try
+            {
+                success = n.Send();
+            }
+            catch (Exception)
+            {
+                // A send that throws is a failure like any other, so the timer is still restarted.
+                success = false;
+            }
 
             if (!success)
             {
