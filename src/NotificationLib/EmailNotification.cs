@@ -57,7 +57,7 @@ namespace NotificationLib
                 if (Config.AuthenticationType == EmailNotificationAuthenticationType.UserAndPass)
                 {
                     // The configured port and SSL are applied only on this authenticated path.
-                    client.Port = (short)Config.MailServerPort;
+                    client.Port = Config.MailServerPort;
                     client.EnableSsl = true;
                     client.Credentials = new NetworkCredential(Config.Username, Config.Password);
                 }
