@@ -23,8 +23,8 @@ namespace NotificationLib
             Message = message;
             Title = title;
             Priority = priority;
-            // Only subclasses that call this get Created set; the shown constructors assign fields
-            // directly.
+            // Only subclasses that call this get Created set; the e-mail and push constructors
+            // assign fields directly.
             Created = DateTime.Now;
         }
     }
